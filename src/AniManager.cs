@@ -29,6 +29,14 @@ namespace _10SoS
 
         private bool flipped;
         private short animdir;
+
+        /// <summary>
+        /// The animation modes that StepAnimation knows.
+        /// </summary>
+        public static class MODES
+        {
+            public const int LOOP = 0, STOP = 1, FREEZE = 2, PING_PONG = 3;
+        }
         
         public AniManager(Game1 g)
         {
@@ -72,7 +80,7 @@ namespace _10SoS
         /// poseFrames is derived as the length of each pose. For example {2, 4, 6} gives lengths
         /// {2, 2, 2}, so pose 1 covers frames 2 and 3. An empty array throws here.
         /// </summary>
-        public virtual void SetPoses(short[] fr)
+        public virtual void SetPoses(params short[] fr)
         {
             frameEnd = fr;
             int l = frameEnd.Length;
