@@ -447,7 +447,7 @@ namespace _10SoS
                         else if (this.game.IsTrialMode && this.game.KeyPress(Game1.BTN.SUPER) && this.browserdelay == 0)
                         {
                             this.browserdelay = 240;
-                            Process.Start("http://store.example/game");
+                            Process.Start(new ProcessStartInfo("http://store.example/game") { UseShellExecute = true });
                         }
 
                         // Idle counter for the attract demo. At 60 updates a second, 3600 ticks is

@@ -189,7 +189,7 @@ namespace _10SoS
                     // Opens the store page and shows the buy popup for 240 frames. The delay also
                     // blocks repeated launches.
                     this.browserdelay = 240;
-                    Process.Start("http://store.example/game");
+                    Process.Start(new ProcessStartInfo("http://store.example/game") { UseShellExecute = true });
                 }
 
                 this.cigareffects.Update();
