@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+using _10SoS;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+	/// <summary>
+	/// A real Game1, made as Program.Main makes it, on a storage folder of its own (XDG_DATA_HOME),
+	/// driven frame by frame; keys reach it through MonoGame's keyboard state.
+	/// </summary>
+	public sealed class Play : IDisposable
+	{
+		const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+		public readonly Game1 Game;
+		public readonly string Data;
+
+		public Play(string data = null)
+		{
+			Data = data ?? Directory.CreateTempSubdirectory("10sos").FullName;
+			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Data);
+			Game = new Game1();
+			Keys.Clear();
+			Game.IsFixedTimeStep = false;
+		}
+
+		public string Saves { get { return Path.Combine(Data, "Shuutshimi"); } }
+
+		static List<Keys> Keys
+		{ get { return (List<Keys>)typeof(Keyboard).GetField("_keys", Any).GetValue(null); } }
+
+		public void Frames(int n) { for (int i = 0; i < n; i++) Game.RunOneFrame(); }
+
+		/// <summary>Runs frames until the condition holds; fails after the limit.</summary>
+		public void Until(Func<bool> done, int limit = 20000)
+		{
+			for (int i = 0; i < limit; i++) { if (done()) return; Game.RunOneFrame(); }
+			Assert.True(done(), "condition not reached in " + limit + " frames");
+		}
+
+		/// <summary>Holds a key for some frames, then lets it go for one.</summary>
+		public void Press(Keys k, int hold = 1)
+		{
+			Keys.Add(k); Frames(hold); Keys.Remove(k); Frames(1);
+		}
+		public void Hold(Keys k) { Keys.Add(k); }
+		public void Release(Keys k) { Keys.Remove(k); }
+
+		public static T Get<T>(object o, string name)
+		{
+			for (Type t = o.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(name, Any);
+				if (f != null) return (T)f.GetValue(o);
+				PropertyInfo p = t.GetProperty(name, Any);
+				if (p != null) return (T)p.GetValue(o);
+			}
+			throw new MissingMemberException(o.GetType().Name, name);
+		}
+		public static void Set(object o, string name, object value)
+		{
+			for (Type t = o.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(name, Any);
+				if (f != null) { f.SetValue(o, value); return; }
+			}
+			throw new MissingMemberException(o.GetType().Name, name);
+		}
+		public T Get<T>(string name) { return Get<T>(Game, name); }
+		public int Mode { get { return Get<int>("mode"); } }
+		public object Title { get { return Get<object>("title"); } }
+
+		/// <summary>Lets the splash and the story play until the title menu takes input.</summary>
+		public void ToTitle()
+		{
+			Until(() => Get<System.Collections.IList>("splash") != null && Get<System.Collections.IList>("splash").Count == 0
+				&& Mode == 0 && Get<int>(Title, "inputdelay") == 0);
+		}
+
+		public void Dispose()
+		{
+			Keys.Clear();
+			Game.Dispose();
+		}
+	}
+}
