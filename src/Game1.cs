@@ -206,6 +206,8 @@ namespace _10SoS
 		#region saving/loading
 		public void ReadData()
 		{
+				if (storageContainer.FileExists("demo"))
+					title.SkippedTutorial = true;
 				// When no profile exists, defaults stay in place and savingState is left
 				// unchanged. The caller still disposes the container and sets NotSaving
 				// afterwards.
@@ -217,8 +219,6 @@ namespace _10SoS
 				XmlSerializer serializer = new XmlSerializer(typeof(Profile));
 				using (fileStream = storageContainer.OpenFile(filename, System.IO.FileMode.Open))
 				{ profile = (Profile)serializer.Deserialize(fileStream); }
-				if (storageContainer.FileExists("demo"))
-					title.SkippedTutorial = true;
 				// Profiles saved with fewer hats or achievements are padded with false entries.
 				// This keeps the indexing by hat ID and achievement ID in range.
 				if (profile.HatInfo==null) profile.HatInfo=new bool[Player.HATS];
