@@ -37,7 +37,7 @@ namespace Tests
 		public void Frames(int n) { for (int i = 0; i < n; i++) Game.RunOneFrame(); }
 
 		/// <summary>Runs frames until the condition holds; fails after the limit.</summary>
-		public void Until(Func<bool> done, int limit = 20000)
+		public void Until(Func<bool> done, int limit = 10000)
 		{
 			for (int i = 0; i < limit; i++) { if (done()) return; Game.RunOneFrame(); }
 			Assert.True(done(), "condition not reached in " + limit + " frames");
@@ -74,10 +74,28 @@ namespace Tests
 		public T Get<T>(string name) { return Get<T>(Game, name); }
 		public int Mode { get { return Get<int>("mode"); } }
 		public object Title { get { return Get<object>("title"); } }
+		public int TitleState { get { return Get<int>(Title, "state"); } }
+		public int Cursor { get { return Get<int>(Title, "cursorpos"); } }
 
-		/// <summary>Lets the splash and the story play until the title menu takes input.</summary>
-		public void ToTitle()
+		/// <summary>Moves the title's cursor to a row with the arrows.</summary>
+		public void MoveTo(int row)
 		{
+			while (Cursor < row) Press(Microsoft.Xna.Framework.Input.Keys.Down);
+			while (Cursor > row) Press(Microsoft.Xna.Framework.Input.Keys.Up);
+		}
+
+		/// <summary>
+		/// Lets the splash play until the title menu takes input; Shoot skips the story, as a
+		/// player may, unless the whole story is to play.
+		/// </summary>
+		public void ToTitle(bool wholeStory = false)
+		{
+			Frames(1);
+			if (!wholeStory && Get<System.Collections.IList>("splash").Count > 0)
+			{
+				Until(() => { var s = Get<System.Collections.IList>("splash"); return s.Count == 1 && Get<int>(s[0], "inputdelay") == 0; });
+				Press(Microsoft.Xna.Framework.Input.Keys.C);
+			}
 			Until(() => Get<System.Collections.IList>("splash") != null && Get<System.Collections.IList>("splash").Count == 0
 				&& Mode == 0 && Get<int>(Title, "inputdelay") == 0);
 		}

@@ -12,7 +12,7 @@ namespace Tests
 			{
 				p.Frames(1);
 				Assert.Equal(2, Play.Get<System.Collections.IList>(p.Game, "splash").Count);
-				p.ToTitle();
+				p.ToTitle(true);
 				Assert.True(p.Game.IsTrialMode);
 				Assert.True(p.Get<bool>("loadedData"));
 				Assert.True(Directory.Exists(p.Saves));
