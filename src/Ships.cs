@@ -334,9 +334,7 @@ namespace _10SoS
             IMG.SimpleInitialize();
             pos = new Vector2(Game1.WIDTH, 0);
             hp = game.Easy ? 1 : 1.75f;
-            // state is still 0 from the base here, so the starting Y speed is always -2 whatever
-            // initstate is.
-            velocity = new Vector2(-4.5f, 2 * (state == 1 ? 1 : -1));
+            velocity = new Vector2(-4.5f, 2 * (initstate == 1 ? 1 : -1));
             state = initstate;
             arclimit = 3.5f;
             waverate = rate;
