@@ -100,6 +100,54 @@ namespace Tests
 				&& Mode == 0 && Get<int>(Title, "inputdelay") == 0);
 		}
 
+		/// <summary>Leaves the tutorial marker, so that New Game starts at once.</summary>
+		public void SkipPrompt()
+		{
+			Directory.CreateDirectory(Saves);
+			File.WriteAllText(Path.Combine(Saves, "demo"), "");
+		}
+
+		/// <summary>Points BROWSER at a script that notes the address it is given; returns that note.</summary>
+		public string FakeBrowser()
+		{
+			string opened = Path.Combine(Data, "opened"), browser = Path.Combine(Data, "browser");
+			File.WriteAllText(browser, "#!/bin/sh\necho \"$1\" > '" + opened + "'\n");
+			File.SetUnixFileMode(browser, (UnixFileMode)Convert.ToInt32("755", 8));
+			Environment.SetEnvironmentVariable("BROWSER", browser);
+			return opened;
+		}
+
+		public ModeShoot Stage { get { return Get<ModeShoot>("stage"); } }
+
+		/// <summary>
+		/// Plays until the condition holds: each frame the ship follows the nearest enemy ahead of
+		/// it up and down, shooting it or, when not shooting, flying into it; the shop is passed
+		/// with Shoot. All keys are let go at the end.
+		/// </summary>
+		public void Fight(bool shoot, Func<bool> done, int limit)
+		{
+			Until(() =>
+			{
+				Keys.Clear();
+				if (Mode == 2) { Press(Microsoft.Xna.Framework.Input.Keys.C); return done(); }
+				Player pc = Game.pc;
+				Ship target = null;
+				if (Mode == 1 && Stage.ships != null)
+					foreach (Ship s in Stage.ships)
+						if (s.gHitbox().Right > pc.Position.X && s.gHitbox().Left < Game1.WIDTH && (target == null || s.Position.X < target.Position.X)) target = s;
+				if (target != null)
+				{
+					float dy = target.gHitbox().Center.Y - pc.gHitbox().Center.Y;
+					if (dy < -2) Hold(Microsoft.Xna.Framework.Input.Keys.Up);
+					else if (dy > 2) Hold(Microsoft.Xna.Framework.Input.Keys.Down);
+				}
+				if (shoot) Hold(Microsoft.Xna.Framework.Input.Keys.C);
+				Frames(1);
+				return done();
+			}, limit);
+			Keys.Clear();
+		}
+
 		public void Dispose()
 		{
 			Keys.Clear();

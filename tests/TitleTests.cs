@@ -179,11 +179,7 @@ namespace Tests
 		{
 			using (Play p = new Play())
 			{
-				string opened = Path.Combine(p.Data, "opened");
-				string browser = Path.Combine(p.Data, "browser");
-				File.WriteAllText(browser, "#!/bin/sh\necho \"$1\" > '" + opened + "'\n");
-				File.SetUnixFileMode(browser, (UnixFileMode)Convert.ToInt32("755", 8));
-				Environment.SetEnvironmentVariable("BROWSER", browser);
+				string opened = p.FakeBrowser();
 				p.ToTitle();
 				p.Press(Keys.Z);
 				p.Frames(2);
