@@ -193,9 +193,7 @@ namespace _10SoS {
                 pos.X += velocity.X;
                 if(pos.X<Game1.WIDTH-200) { //Slow Stagger
                     velocity.X *= .95f;
-                    // Velocity.X is negative, so this becomes true on the first frame of the
-                    // slowdown and the intro stops at once.
-                    if(velocity.X < .25f) {
+                    if(velocity.X > -.25f) {
                         velocity = Vector2.Zero;
                         state = 10; //Easy start.
                     }
