@@ -409,9 +409,8 @@ namespace _10SoS {
                     else
                         IMG.StepAnimation ();
                 } else {
-                    // When pose 1 is active here, the animation is not stepped and frames are only
-                    // rewound, so this relies on the AniManager advancing elsewhere.
-                    if (IMG.Frame == 3)
+                    IMG.StepAnimation ();
+                    if (IMG.Frame == 3 && IMG.IsAnimationFinished ())
                         IMG.SetFrame ( 2 ); // Loop
                 }
             } else if (facestate == 3) {
