@@ -391,6 +391,7 @@ namespace _10SoS
 
 			profile = new Profile();
 			profile.Epilepsy = false;
+			profile.RecordMS = -1;
 			images=new List<ImageEffect>();
 			profile.HatInfo=new bool[Player.HATS];
 			profile.Achievements=new bool[CHEEVES];
