@@ -15,17 +15,6 @@ namespace Tests
 	/// </summary>
 	public class FullVersionTests
 	{
-		static Play Start(bool normal, string data = null)
-		{
-			Play p = new Play(data);
-			p.SkipPrompt();
-			p.ToTitle();
-			if (normal) p.Press(Keys.Right);
-			p.Press(Keys.C);
-			p.Until(() => p.Mode == 1);
-			return p;
-		}
-
 		static object Break(Play p) { return p.Get<object>("breaktime"); }
 		static int BreakMode(Play p) { return Break(p) == null ? 0 : Play.Get<int>(Break(p), "mode"); }
 
@@ -54,7 +43,7 @@ namespace Tests
 		[Fact]
 		public void BossWavesBringEachBossInTurnWithItsHP()
 		{
-			using (Play p = Start(true))
+			using (Play p = Play.NewGame(true))
 			{
 				Ship sub = BossWave(p, 40, Boss2.GetHPM, Boss3.GetHPM);
 				Assert.IsType<Boss1>(sub);
@@ -97,10 +86,10 @@ namespace Tests
 		[Fact]
 		public void BeatingAllThreeBossesShowsVictoryAndGivesTheCape()
 		{
-			using (Play p = Start(true))
+			using (Play p = Play.NewGame(false))
 			{
 				p.Game.SetBossHPs(0, 0, 0);
-				p.Until(() => Break(p) != null);
+				p.Fight(true, () => Break(p) != null, 3000);
 				Assert.Equal(2, BreakMode(p));
 				Assert.Equal(2, p.Mode);
 				Assert.True(Play.Get<bool>(p.Game.pc, "hascape"));
@@ -234,7 +223,7 @@ namespace Tests
 		[Fact]
 		public void TrialEarnsNoAwardsOrHatsAndThePopUpShowsForItsTime()
 		{
-			using (Play p = Start(true))
+			using (Play p = Play.NewGame(true))
 			{
 				p.Game.SetAchievement(3);
 				p.Game.SetHatFound(0); p.Game.SetHatFound(-1); p.Game.SetHatFound(Player.HATS);
@@ -301,7 +290,7 @@ namespace Tests
 		[Fact]
 		public void GuppyEndsAtTheThirdBossWithItsScreen()
 		{
-			using (Play p = Start(false))
+			using (Play p = Play.NewGame(false))
 			{
 				p.Game.SetBossHPs(0, 0, Boss3.GetHPM);
 				p.Fight(true, () => p.Get<int>("mode") == -4, 3000);

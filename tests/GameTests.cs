@@ -10,18 +10,6 @@ namespace Tests
 	/// <summary>The trial game as a player meets it: waves, the shop, breaks, losing, the trial's end, the tutorial and the attract demo.</summary>
 	public class GameTests
 	{
-		/// <summary>Starts a new game from the title, on Normal when asked, past the tutorial prompt.</summary>
-		static Play Start(bool normal = false)
-		{
-			Play p = new Play();
-			p.SkipPrompt();
-			p.ToTitle();
-			if (normal) p.Press(Keys.Right);
-			p.Press(Keys.C);
-			p.Until(() => p.Mode == 1);
-			return p;
-		}
-
 		static int Round(Play p) { return p.Get<int>("round"); }
 		static object Break(Play p) { return p.Get<object>("breaktime"); }
 		static object Shop(Play p) { return p.Get<object>("shop"); }
@@ -37,7 +25,7 @@ namespace Tests
 		[Fact]
 		public void AWaveComesInAndAShotEnemyScores()
 		{
-			using (Play p = Start())
+			using (Play p = Play.NewGame(false))
 			{
 				Assert.Equal(1, p.Stage.Round);
 				Assert.Equal(5, p.Game.pc.Lives);
@@ -58,7 +46,7 @@ namespace Tests
 		[Fact]
 		public void TheShopOpensAfterTheWaveAndThePickLeadsToRoundTwo()
 		{
-			using (Play p = Start())
+			using (Play p = Play.NewGame(false))
 			{
 				Buy(p, 1);
 				Assert.True(Play.Get<bool>(Shop(p), "selectionmade"));
@@ -73,7 +61,7 @@ namespace Tests
 		[Fact]
 		public void SpaceTakesABreakAfterTheWaveOrAfterTheShop()
 		{
-			using (Play p = Start())
+			using (Play p = Play.NewGame(false))
 			{
 				p.Press(Keys.Space);
 				Assert.True(p.Get<bool>("dobreaktime"));
@@ -95,7 +83,7 @@ namespace Tests
 		[Fact]
 		public void LosingTheLastLifeShowsGameOverAndKeepsTheHighScore()
 		{
-			using (Play p = Start(true))
+			using (Play p = Play.NewGame(true))
 			{
 				Assert.Equal(2, p.Game.pc.Lives);
 				p.Fight(true, () => p.Game.Score > 0, 3000);
@@ -114,7 +102,7 @@ namespace Tests
 		[Fact]
 		public void TheTrialEndsAfterWaveEight()
 		{
-			using (Play p = Start())
+			using (Play p = Play.NewGame(false))
 			{
 				string opened = p.FakeBrowser();
 				p.Until(() => p.Mode == 2);
@@ -180,7 +168,7 @@ namespace Tests
 		[Fact]
 		public void SquidsStartOnThePatternTheyAreGiven()
 		{
-			using (Play p = Start())
+			using (Play p = Play.NewGame(false))
 			{
 				Ship down = new Enemy1(p.Game, 1, 0.2f), up = new Enemy1(p.Game, 0, 0.2f);
 				Assert.True(Play.Get<Microsoft.Xna.Framework.Vector2>(down, "velocity").Y > 0);

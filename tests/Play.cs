@@ -107,6 +107,18 @@ namespace Tests
 			File.WriteAllText(Path.Combine(Saves, "demo"), "");
 		}
 
+		/// <summary>A new game started from the title, on Normal when asked, past the tutorial prompt.</summary>
+		public static Play NewGame(bool normal)
+		{
+			Play p = new Play();
+			p.SkipPrompt();
+			p.ToTitle();
+			if (normal) p.Press(Microsoft.Xna.Framework.Input.Keys.Right);
+			p.Press(Microsoft.Xna.Framework.Input.Keys.C);
+			p.Until(() => p.Mode == 1);
+			return p;
+		}
+
 		/// <summary>Points BROWSER at a script that notes the address it is given; returns that note.</summary>
 		public string FakeBrowser()
 		{
