@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Xml.Serialization;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using _10SoS;
@@ -191,10 +190,7 @@ namespace Tests
 		{
 			using (Play p = new Play())
 			{
-				Directory.CreateDirectory(p.Saves);
-				Profile saved = new Profile { Scale = 2, TotalScore = 100, TotalWaves = 3, HighWave = 3, TotalKills = 7, TotalBossKills = 1, TotalDeaths = 4 };
-				using (Stream s = File.Create(Path.Combine(p.Saves, "profile.sav")))
-					new XmlSerializer(typeof(Profile)).Serialize(s, saved);
+				p.Save("profile.sav", new Profile { Scale = 2, TotalScore = 100, TotalWaves = 3, HighWave = 3, TotalKills = 7, TotalBossKills = 1, TotalDeaths = 4 });
 				p.SkipPrompt();
 				p.ToTitle();
 				p.Press(Keys.Right);

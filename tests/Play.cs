@@ -43,10 +43,10 @@ namespace Tests
 			Assert.True(done(), "condition not reached in " + limit + " frames");
 		}
 
-		/// <summary>Holds a key for some frames, then lets it go for one.</summary>
-		public void Press(Keys k, int hold = 1)
+		/// <summary>Holds a key for a frame, then lets it go for one.</summary>
+		public void Press(Keys k)
 		{
-			Keys.Add(k); Frames(hold); Keys.Remove(k); Frames(1);
+			Keys.Add(k); Frames(1); Keys.Remove(k); Frames(1);
 		}
 		public void Hold(Keys k) { Keys.Add(k); }
 		public void Release(Keys k) { Keys.Remove(k); }
@@ -85,19 +85,26 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Lets the splash play until the title menu takes input; Shoot skips the story, as a
-		/// player may, unless the whole story is to play.
+		/// Lets the splash play until the title menu takes input; the shoot key (C unless bound
+		/// otherwise) skips the story, as a player may, unless the whole story is to play.
 		/// </summary>
-		public void ToTitle(bool wholeStory = false)
+		public void ToTitle(bool wholeStory = false, Keys shoot = Microsoft.Xna.Framework.Input.Keys.C)
 		{
 			Frames(1);
 			if (!wholeStory && Get<System.Collections.IList>("splash").Count > 0)
 			{
 				Until(() => { var s = Get<System.Collections.IList>("splash"); return s.Count == 1 && Get<int>(s[0], "inputdelay") == 0; });
-				Press(Microsoft.Xna.Framework.Input.Keys.C);
+				Press(shoot);
 			}
-			Until(() => Get<System.Collections.IList>("splash") != null && Get<System.Collections.IList>("splash").Count == 0
-				&& Mode == 0 && Get<int>(Title, "inputdelay") == 0);
+			Until(() => Get<System.Collections.IList>("splash").Count == 0 && Mode == 0 && Get<int>(Title, "inputdelay") == 0);
+		}
+
+		/// <summary>Writes a file of the storage folder as the game's XML.</summary>
+		public void Save<T>(string file, T value)
+		{
+			Directory.CreateDirectory(Saves);
+			using (Stream s = File.Create(Path.Combine(Saves, file)))
+				new System.Xml.Serialization.XmlSerializer(typeof(T)).Serialize(s, value);
 		}
 
 		/// <summary>Leaves the tutorial marker, so that New Game starts at once.</summary>

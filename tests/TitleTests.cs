@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Xml.Serialization;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using _10SoS;
@@ -197,15 +196,11 @@ namespace Tests
 		{
 			using (Play p = new Play())
 			{
-				Directory.CreateDirectory(p.Saves);
-				Profile saved = new Profile { HighScore = 4321, Scale = 3, Epilepsy = true, RecordMS = 9999,
-					HatInfo = new bool[] { true, false }, Achievements = new bool[] { false, true } };
-				using (Stream s = File.Create(Path.Combine(p.Saves, "profile.sav")))
-					new XmlSerializer(typeof(Profile)).Serialize(s, saved);
+				p.Save("profile.sav", new Profile { HighScore = 4321, Scale = 3, Epilepsy = true, RecordMS = 9999,
+					HatInfo = new bool[] { true, false }, Achievements = new bool[] { false, true } });
 				PlayerKeys keys = new PlayerKeys { Up = Keys.W, Down = Keys.S, Left = Keys.A, Right = Keys.D,
 					Shoot = Keys.J, Cancel = Keys.K, Special = Keys.L, Pause = Keys.P };
-				using (Stream s = File.Create(Path.Combine(p.Saves, "keys.ini")))
-					new XmlSerializer(typeof(PlayerKeys)).Serialize(s, keys);
+				p.Save("keys.ini", keys);
 				p.Frames(3);
 				Assert.Equal(4321L, p.Game.HighScore);
 				Assert.Equal(3, p.Game.Scale);
@@ -217,9 +212,7 @@ namespace Tests
 				Assert.True(p.Game.GetHatFound(0) && p.Game.GetAchievement(1));
 				Assert.Equal(keys, p.Get<PlayerKeys>("pkeys"));
 				Assert.Equal(2, Play.Get<int>(p.Title, "difficulty"));
-				p.Until(() => p.Get<System.Collections.IList>("splash").Count == 1 && Play.Get<int>(p.Get<System.Collections.IList>("splash")[0], "inputdelay") == 0);
-				p.Press(Keys.J);
-				p.Until(() => p.Mode == 0 && p.Get<System.Collections.IList>("splash").Count == 0);
+				p.ToTitle(false, Keys.J);
 				Assert.Equal("4321", Play.Get<string>(p.Title, "scorestr"));
 			}
 		}
