@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -17,19 +18,39 @@ namespace Tests
 	public sealed class Play : IDisposable
 	{
 		const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-		public readonly Game1 Game;
 		public readonly string Data;
+		Game1 game;
 
 		public Play(string data = null)
 		{
 			Data = data ?? Directory.CreateTempSubdirectory("10sos").FullName;
 			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Data);
-			Game = new Game1();
-			Keys.Clear();
-			Game.IsFixedTimeStep = false;
 		}
 
-		public string Saves { get { return Path.Combine(Data, "Shuutshimi"); } }
+		/// <summary>The game, made at its first use, so that files can be laid down before it starts.</summary>
+		public Game1 Game
+		{
+			get
+			{
+				if (game == null) { game = new Game1(); Keys.Clear(); game.IsFixedTimeStep = false; }
+				return game;
+			}
+		}
+
+		/// <summary>
+		/// The storage folder: the one folder that the game makes under Data when it opens its
+		/// container. Asked for before this game has started, it lets a first game open the
+		/// storage on Data and end, as a player's earlier session does.
+		/// </summary>
+		public string Saves
+		{
+			get
+			{
+				if (game == null && Directory.GetDirectories(Data).Length == 0)
+					using (Play first = new Play(Data)) first.Until(() => first.Get<bool>("loadedData"), 10);
+				return Directory.GetDirectories(Data).Single();
+			}
+		}
 
 		static List<Keys> Keys
 		{ get { return (List<Keys>)typeof(Keyboard).GetField("_keys", Any).GetValue(null); } }
@@ -102,7 +123,6 @@ namespace Tests
 		/// <summary>Writes a file of the storage folder as the game's XML.</summary>
 		public void Save<T>(string file, T value)
 		{
-			Directory.CreateDirectory(Saves);
 			using (Stream s = File.Create(Path.Combine(Saves, file)))
 				new System.Xml.Serialization.XmlSerializer(typeof(T)).Serialize(s, value);
 		}
@@ -110,7 +130,6 @@ namespace Tests
 		/// <summary>Leaves the tutorial marker, so that New Game starts at once.</summary>
 		public void SkipPrompt()
 		{
-			Directory.CreateDirectory(Saves);
 			File.WriteAllText(Path.Combine(Saves, "demo"), "");
 		}
 
@@ -169,8 +188,7 @@ namespace Tests
 
 		public void Dispose()
 		{
-			Keys.Clear();
-			Game.Dispose();
+			if (game != null) { Keys.Clear(); game.Dispose(); }
 		}
 	}
 }
