@@ -14,9 +14,6 @@ namespace Tests
 	/// </summary>
 	public class FullVersionTests
 	{
-		static object Break(Play p) { return p.Get<object>("breaktime"); }
-		static int BreakMode(Play p) { return Break(p) == null ? 0 : Play.Get<int>(Break(p), "mode"); }
-
 		/// <summary>Puts a boss wave on the game's stage, as SetUpStage does on a boss round, and waits for the boss.</summary>
 		static Ship BossWave(Play p, float hp1, float hp2, float hp3)
 		{
@@ -88,8 +85,8 @@ namespace Tests
 			using (Play p = Play.NewGame(false))
 			{
 				p.Game.SetBossHPs(0, 0, 0);
-				p.Fight(true, () => Break(p) != null, 3000);
-				Assert.Equal(2, BreakMode(p));
+				p.Fight(true, () => p.Break != null, 3000);
+				Assert.Equal(2, p.BreakMode);
 				Assert.Equal(2, p.Mode);
 				Assert.True(Play.Get<bool>(p.Game.pc, "hascape"));
 			}
@@ -109,11 +106,11 @@ namespace Tests
 				Assert.True(p.Game.IsBossRush && !p.Game.Easy);
 				Assert.Equal(1, p.Game.pc.Lives);
 				BossWave(p, 0, 0, 5).Damage(100);
-				p.Until(() => Break(p) != null, 2000);
-				Assert.Equal(3, BreakMode(p));
+				p.Until(() => p.Break != null, 2000);
+				Assert.Equal(3, p.BreakMode);
 				long time = p.Game.CurrentTime;
 				Assert.True(time > 0);
-				Assert.Equal(Play.Get<string>(Break(p), "Thisstr"), Play.Get<string>(Break(p), "Beststr"));
+				Assert.Equal(Play.Get<string>(p.Break, "Thisstr"), Play.Get<string>(p.Break, "Beststr"));
 				p.Press(Keys.C);
 				p.ToTitle();
 				Assert.Equal(time, p.Game.BestTime);
@@ -126,8 +123,8 @@ namespace Tests
 				p.Game.NewGame(true, 1);
 				p.Until(() => p.Mode == 1);
 				BossWave(p, 0, 0, 5).Damage(100);
-				p.Until(() => Break(p) != null, 2000);
-				Assert.Equal("0:00:001", Play.Get<string>(Break(p), "Beststr"));
+				p.Until(() => p.Break != null, 2000);
+				Assert.Equal("0:00:001", Play.Get<string>(p.Break, "Beststr"));
 				p.Press(Keys.C);
 				p.ToTitle();
 				Assert.Equal(1L, p.Game.BestTime);
@@ -197,7 +194,7 @@ namespace Tests
 				p.Press(Keys.C);
 				p.Until(() => p.Mode == 1);
 				p.Fight(true, () => p.Game.TotalKills > 7, 3000);
-				p.Fight(false, () => BreakMode(p) == 5, 12000);
+				p.Fight(false, () => p.BreakMode == 5, 12000);
 				int score = p.Game.Score, round = p.Get<int>("round");
 				long kills = p.Game.TotalKills;
 				p.Press(Keys.C);
@@ -290,8 +287,8 @@ namespace Tests
 			{
 				p.Game.SetBossHPs(0, 0, Boss3.GetHPM);
 				p.Fight(true, () => p.Get<int>("mode") == -4, 3000);
-				p.Until(() => Break(p) != null);
-				Assert.Equal(4, BreakMode(p));
+				p.Until(() => p.Break != null);
+				Assert.Equal(4, p.BreakMode);
 				int score = p.Game.Score;
 				p.Frames(10);
 				p.Press(Keys.C);

@@ -11,13 +11,12 @@ namespace Tests
 	public class GameTests
 	{
 		static int Round(Play p) { return p.Get<int>("round"); }
-		static object Break(Play p) { return p.Get<object>("breaktime"); }
 		static object Shop(Play p) { return p.Get<object>("shop"); }
 
 		/// <summary>Waits for the shop to open and settle, then takes the item at the given slot.</summary>
 		static void Buy(Play p, int slot)
 		{
-			p.Until(() => p.Mode == 2 && Break(p) == null && !((ModeShop)Shop(p)).ShopMoving() && Play.Get<long>(Shop(p), "timestarted") != 0);
+			p.Until(() => p.Mode == 2 && p.Break == null && !((ModeShop)Shop(p)).ShopMoving() && Play.Get<long>(Shop(p), "timestarted") != 0);
 			for (int i = 0; i < slot; i++) p.Press(Keys.Right);
 			p.Press(Keys.C);
 		}
@@ -65,18 +64,18 @@ namespace Tests
 			{
 				p.Press(Keys.Space);
 				Assert.True(p.Get<bool>("dobreaktime"));
-				p.Until(() => Break(p) != null);
-				Assert.Equal(1, Play.Get<int>(Break(p), "mode"));
+				p.Until(() => p.Break != null);
+				Assert.Equal(1, p.BreakMode);
 				p.Frames(10);
 				p.Press(Keys.C);
 				Buy(p, 0);
 				p.Press(Keys.Space);
-				p.Until(() => Break(p) != null);
-				Assert.Equal(1, Play.Get<int>(Break(p), "mode"));
+				p.Until(() => p.Break != null);
+				Assert.Equal(1, p.BreakMode);
 				Assert.Equal(2, Round(p));
 				p.Frames(10);
 				p.Press(Keys.C);
-				p.Until(() => Break(p) == null && p.Mode == 1 && p.Stage.Round == 2);
+				p.Until(() => p.Break == null && p.Mode == 1 && p.Stage.Round == 2);
 			}
 		}
 
@@ -87,7 +86,7 @@ namespace Tests
 			{
 				Assert.Equal(2, p.Game.pc.Lives);
 				p.Fight(true, () => p.Game.Score > 0, 3000);
-				p.Fight(false, () => Break(p) != null && Play.Get<int>(Break(p), "mode") == 5, 12000);
+				p.Fight(false, () => p.BreakMode == 5, 12000);
 				int score = p.Game.Score;
 				Assert.Equal(0, p.Game.pc.Lives);
 				p.Frames(10);

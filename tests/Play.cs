@@ -156,6 +156,8 @@ namespace Tests
 		}
 
 		public ModeShoot Stage { get { return Get<ModeShoot>("stage"); } }
+		public object Break { get { return Get<object>("breaktime"); } }
+		public int BreakMode { get { return Break == null ? 0 : Get<int>(Break, "mode"); } }
 
 		/// <summary>
 		/// Plays until the condition holds: each frame the ship follows the nearest enemy ahead of
