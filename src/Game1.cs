@@ -208,17 +208,19 @@ namespace _10SoS
 		{
 				if (storageContainer.FileExists("demo"))
 					title.SkippedTutorial = true;
-				// When no profile exists, defaults stay in place and savingState is left
-				// unchanged. The caller still disposes the container and sets NotSaving
-				// afterwards.
+				// When no profile exists, or it cannot be read, defaults stay in place and
+				// savingState is left unchanged. The caller still disposes the container and sets
+				// NotSaving afterwards.
 				if (storageContainer.FileExists(filename)==false)
 				{ SetScale(2);// newer versions default to 2x; 
 					return;
 				}
 				System.IO.Stream fileStream;
 				XmlSerializer serializer = new XmlSerializer(typeof(Profile));
+				try {
 				using (fileStream = storageContainer.OpenFile(filename, System.IO.FileMode.Open))
 				{ profile = (Profile)serializer.Deserialize(fileStream); }
+				} catch (InvalidOperationException) { SetScale(2); return; }
 				// Profiles saved with fewer hats or achievements are padded with false entries.
 				// This keeps the indexing by hat ID and achievement ID in range.
 				if (profile.HatInfo==null) profile.HatInfo=new bool[Player.HATS];
@@ -234,8 +236,10 @@ namespace _10SoS
 				if (storageContainer.FileExists(keypath)==true)
 				{
 					XmlSerializer serializer2 = new XmlSerializer(typeof(PlayerKeys));
+					try {
 					using (fileStream = storageContainer.OpenFile(keypath, System.IO.FileMode.Open))
 					{ pkeys = (PlayerKeys)serializer2.Deserialize(fileStream); }
+					} catch (InvalidOperationException) { }
 				}
 			// This trims extra achievement slots, so RecalculateGoals only requires the CHEEVES
 			// known entries. It runs even when the key file is absent.

@@ -236,7 +236,7 @@ namespace Tests
 		[Fact]
 		public void TheFullSaveIsReadBackInTheNextSession()
 		{
-			string data;
+			string data, saves;
 			using (Play p = new Play())
 			{
 				p.ToTitle();
@@ -264,7 +264,7 @@ namespace Tests
 				Play.Set(p.Game, "storageContainer", null);
 				saving.SetValue(p.Game, Enum.ToObject(saving.FieldType, 0));
 				Assert.True(File.Exists(Path.Combine(p.Saves, "profile.sav")) && File.Exists(Path.Combine(p.Saves, "keys.ini")));
-				data = p.Data;
+				data = p.Data; saves = p.Saves;
 			}
 			using (Play p = new Play(data))
 			{
@@ -277,6 +277,23 @@ namespace Tests
 				Assert.True(p.Game.GetHatFound(4) && p.Game.GetHatFound(Player.HATS) && p.Game.GetAchievement(2));
 				Assert.Equal(Keys.J, p.Get<PlayerKeys>("pkeys").Shoot);
 				Assert.Equal(Keys.Up, p.Get<PlayerKeys>("pkeys").Up);
+			}
+			// A file cut short, as by an interrupted save, is read as no file: its defaults stay.
+			string keysfile = Path.Combine(saves, "keys.ini"), profilefile = Path.Combine(saves, "profile.sav");
+			File.WriteAllText(keysfile, File.ReadAllText(keysfile).Substring(0, 100));
+			using (Play p = new Play(data))
+			{
+				p.Frames(3);
+				Assert.Equal(1, p.Game.Scale);
+				Assert.Equal(777L, p.Game.HighScore);
+				Assert.Equal(Keys.C, p.Get<PlayerKeys>("pkeys").Shoot);
+			}
+			File.WriteAllText(profilefile, File.ReadAllText(profilefile).Substring(0, 100));
+			using (Play p = new Play(data))
+			{
+				p.Frames(3);
+				Assert.Equal(2, p.Game.Scale);
+				Assert.Equal(0L, p.Game.HighScore);
 			}
 		}
 
