@@ -553,6 +553,7 @@ namespace _10SoS
 						}
 			graphics.ApplyChanges();
 			// The render target must match the new back buffer size, since Draw copies it at 1:1.
+			if (mainRenderTarget!=null) mainRenderTarget.Dispose();
 			mainRenderTarget=new RenderTarget2D(graphics.GraphicsDevice, graphics.PreferredBackBufferWidth, graphics.PreferredBackBufferHeight,
 				false, SurfaceFormat.Color, DepthFormat.None, 0, RenderTargetUsage.PreserveContents);
 		}
