@@ -774,6 +774,7 @@ namespace _10SoS
         {
             if (this.nosound)
                 return;
+            this.PlayingIntro = false;
 
             if (this.bgm != null)
                 this.bgm.Stop(AudioStopOptions.AsAuthored);
@@ -784,7 +785,7 @@ namespace _10SoS
 
         /// <summary>
         /// Plays "&lt;name&gt;-intro" first. Update switches to the looping "&lt;name&gt;" cue once
-        /// the intro cue has stopped.
+        /// the intro cue has stopped, unless another song is played or the music is stopped first.
         /// </summary>
         public void PlaySongWithIntro(String muzic)
         {
@@ -806,6 +807,7 @@ namespace _10SoS
         {
             if (this.nosound)
                 return;
+            this.PlayingIntro = false;
 
             if (this.bgm != null)
                 this.bgm.Stop(AudioStopOptions.Immediate);
@@ -823,6 +825,7 @@ namespace _10SoS
         {
             if (this.nosound)
                 return;
+            this.PlayingIntro = false;
 
             int next;
             while (true)
@@ -847,6 +850,7 @@ namespace _10SoS
         {
             if (this.nosound)
                 return;
+            this.PlayingIntro = false;
 
             if (this.bgm != null)
             {
@@ -858,6 +862,7 @@ namespace _10SoS
         {
             if (this.nosound)
                 return;
+            this.PlayingIntro = false;
 
             if (this.bgm != null)
             {
