@@ -204,7 +204,7 @@ namespace _10SoS
 
                 if (died && this.deathtimer == 0)
                     this.done = true;
-                else if (milliseconds >= targettime && !died && this.bardir != 3)
+                else if (milliseconds >= targettime && !died && !this.waveclear)
                 {
                     ebullets.Clear();
                     HP[chosenboss] = ships[0].HP;
