@@ -321,9 +321,9 @@ namespace _10SoS
             Draw(pos, clr, 1.0f);
         }
 
-        public void Draw(Rectangle drawscale, Color clr)
+        public void Draw(Rectangle drawarea, Color clr)
         {
-            game.DrawSprite(sprite, currentSprite, drawscale, clr);
+            game.DrawSprite(sprite, currentSprite, drawarea, clr);
         }
 
         /// <summary>

@@ -108,16 +108,16 @@ namespace _10SoS {
 		}
 
 		public override void Collision(Bullet b) {
-			Rectangle Subsquiggle;
+			Rectangle weakspot;
 			if (state > 10) return;
 			if (!CanCollide()) return;
 			if (b.done) return;
 			// The weak spot moves with each armour stage, matching the armour sprite frames.
-			if (hp > 45) Subsquiggle = new Rectangle(Game1.RoundFloat(pos.X-22), Game1.RoundFloat(pos.Y+68), 24, 48);
-			else if (hp > 30) Subsquiggle = new Rectangle(Game1.RoundFloat(pos.X-16), Game1.RoundFloat(pos.Y+62), 24, 60);
-			else if (hp > 15) Subsquiggle = new Rectangle(Game1.RoundFloat(pos.X-10), Game1.RoundFloat(pos.Y+56), 24, 72);
-			else Subsquiggle = new Rectangle(Game1.RoundFloat(pos.X-2), Game1.RoundFloat(pos.Y+70), 24, 44);
-			if (!Subsquiggle.Intersects(b.gHitbox())) {
+			if (hp > 45) weakspot = new Rectangle(Game1.RoundFloat(pos.X-22), Game1.RoundFloat(pos.Y+68), 24, 48);
+			else if (hp > 30) weakspot = new Rectangle(Game1.RoundFloat(pos.X-16), Game1.RoundFloat(pos.Y+62), 24, 60);
+			else if (hp > 15) weakspot = new Rectangle(Game1.RoundFloat(pos.X-10), Game1.RoundFloat(pos.Y+56), 24, 72);
+			else weakspot = new Rectangle(Game1.RoundFloat(pos.X-2), Game1.RoundFloat(pos.Y+70), 24, 44);
+			if (!weakspot.Intersects(b.gHitbox())) {
 				// A shot that misses the weak spot but hits the hull or tower is used up without
 				// doing damage.
 				if (gHitbox().Intersects(b.gHitbox()) || gOtherHitbox().Intersects(b.gHitbox())) b.Strikes(false);
@@ -356,10 +356,10 @@ namespace _10SoS {
 				// from 400 pixels to nothing while fading in.
 				float t = (boomticker-190)/40f;
 				t *= t;
-				int sex = Game1.RoundFloat(400*t);
+				int size = Game1.RoundFloat(400*t);
 				game.DrawSprite(game.tm.GetTexture("effects\\maskcharge"), new Rectangle(
-					Game1.RoundFloat(pos.X+IMG.Width/2-16)-(sex/2),
-					Game1.RoundFloat(pos.Y+IMG.Height/2+16)-(sex/2), sex, sex), false, Color.White*(1-t));
+					Game1.RoundFloat(pos.X+IMG.Width/2-16)-(size/2),
+					Game1.RoundFloat(pos.Y+IMG.Height/2+16)-(size/2), size, size), false, Color.White*(1-t));
 			}
 			else if (boomticker > 129) {//fade
 				stopdrawingme = true;

@@ -135,18 +135,18 @@ namespace _10SoS {
             private void NewHeight() {
                 int rand;
                 // The most a single retarget can move targetpos.
-                int closeist=80;
+                int maxstep=80;
                 if(GoUp) {
-                    //Make a new target position which must be at least {closeist} pixels away.
+                    //Make a new target position, at most {maxstep} pixels away.
                     if(pos.Y<YTOP+10) rand=YTOP; else rand = game.rand.Next(YTOP, Math.Max(YTOP+1, Game1.RoundFloat(pos.Y)-30));
                     // Steps at most 80 toward the new height. For example, targetpos 200 and rand
                     // 110 gives 120.
-                    if(targetpos-rand>closeist) targetpos-=closeist; else targetpos = rand;
+                    if(targetpos-rand>maxstep) targetpos-=maxstep; else targetpos = rand;
                 } else { //Go down
                     // Mirror of the upward case. Math.Min keeps the lower bound under YBOTTOM, so
                     // the range never becomes empty.
                     if(pos.Y>YBOTTOM-10) rand=YBOTTOM; else rand = game.rand.Next(Math.Min(Game1.RoundFloat(pos.Y)+30, YBOTTOM-1), YBOTTOM);
-                    if(rand-targetpos>closeist) targetpos+=closeist; else targetpos = rand;
+                    if(rand-targetpos>maxstep) targetpos+=maxstep; else targetpos = rand;
                 }
                 // Alternates direction on every call, so the serpent weaves instead of drifting
                 // one way.
@@ -252,11 +252,10 @@ namespace _10SoS {
                 shooting = 90;
                 lasercharge.SetPose(0);
                 lasercharge.FRate = 3;
-                int height = body.Count-1;
-                int dir = body.Count-1;
+                int last = body.Count-1;
                 // Flashes the body front to back. The neck starts last (delay 42) and the tail
                 // first (delay 0).
-                for(int i=dir;i>=0;i--) body[i].FlashMe((height-i) * 7);
+                for(int i=last;i>=0;i--) body[i].FlashMe((last-i) * 7);
                 state++;
             } else if(state==31) {
                 Slither(true);

@@ -17,7 +17,7 @@ namespace _10SoS
         AniManager cursor, sticker;
         string[] desc;
 
-        ChillParty party2;
+        ChillParty chillparty;
 
         public Extras(Game1 g)
         {
@@ -176,7 +176,7 @@ namespace _10SoS
                         {
                             state = 4;
                             game.sfx.Play("menuselect");
-                            party2 = new ChillParty(game, game.pc);
+                            chillparty = new ChillParty(game, game.pc);
                         }
                         else
                         {
@@ -242,7 +242,7 @@ namespace _10SoS
             }
             else if (state == 4)
             {
-                party2.Update(game.timer.ElapsedMilliseconds);
+                chillparty.Update(game.timer.ElapsedMilliseconds);
             }
         }
 
@@ -364,7 +364,7 @@ namespace _10SoS
             // door menu draws no background of its own.
             if (state == 4)
             {
-                party2.Draw();
+                chillparty.Draw();
             }
             else if (state == 2 || state == 3)
             {

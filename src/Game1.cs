@@ -949,13 +949,13 @@ sfx.Update();
 			Vector2.Zero, fullscale, SpriteEffects.None, 1.0f); }
 		public void DrawText(int font, string str, Vector2 pos) { DrawText(font, str, pos, Vector2.One); }
 		private float GetFontScale(int fontid)
-		{ float score; if (fontid==1) score=.4f; else
-		if (fontid==2) score=.24f; else
-		if (fontid==3) score=.16f; else
-		if (fontid==4) score=.12f; else
-		if (fontid==5) score=.64f; else
-		score=.16f;
-		return score*2; }
+		{ float scale; if (fontid==1) scale=.4f; else
+		if (fontid==2) scale=.24f; else
+		if (fontid==3) scale=.16f; else
+		if (fontid==4) scale=.12f; else
+		if (fontid==5) scale=.64f; else
+		scale=.16f;
+		return scale*2; }
 		public void DrawText(int font, string str, Vector2 pos, Vector2 textscale)
 		{ spriteBatch.DrawString(GetFont(font), str, Vector2.Multiply(pos, fullscale)+new Vector2(0,2*fullscale), Color.Black, 0.0f,
 			Vector2.Zero, Vector2.Multiply(textscale, fullscale), SpriteEffects.None, 1.0f);

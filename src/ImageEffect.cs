@@ -14,7 +14,7 @@ namespace _10SoS
         protected Vector2 pos;
         protected Vector2 velocity;
         protected int life;
-        protected float frick;
+        protected float friction;
         protected Color clr;
 
         /// <summary>
@@ -25,7 +25,7 @@ namespace _10SoS
         {
             game = g;
             IMG = new AniManager(game);
-            frick = friction;
+            this.friction = friction;
             pos = position;
             velocity = initialVelocity;
             clr = Color.White;
@@ -35,7 +35,7 @@ namespace _10SoS
         {
             game = g;
             IMG = new AniManager(game);
-            frick = friction;
+            this.friction = friction;
             pos = position;
             velocity = initialVelocity;
             life = duration;
@@ -132,7 +132,7 @@ namespace _10SoS
 
         public void SetColor(Color newcolor) { clr = newcolor; }
         public void SetLife(int amount) { life = amount; }
-        public void SetFriction(float amount) { frick = amount; }
+        public void SetFriction(float amount) { friction = amount; }
         public void Destroy() { life = 0; }
         /// <summary>
         /// Life at or below zero counts as done, so Destroy and a zero duration both end the
@@ -152,7 +152,7 @@ namespace _10SoS
             {
                 // Friction scales velocity each frame: 1.0 keeps it constant, below 1 slows it,
                 // and above 1 speeds it up. For example, 1.015 grows speed by 1.5% a frame.
-                velocity = Vector2.Multiply(velocity, frick);
+                velocity = Vector2.Multiply(velocity, friction);
                 pos += velocity;
             }
         }

@@ -185,7 +185,7 @@ namespace _10SoS
 
         #region Hat stuff
         #region Hattr stuff
-        private void ClearHattributres(Boolean andcape)
+        private void ClearHattributes(Boolean andcape)
         {
             HattrEyepatch = false; HattrGuile = false; HattrPower = false; HattrScan = false; HattrShades = false; HattrSpeed = false; HattrWizard = false;
             HattrRobin = false; HattrRich = false; HattrBalls = false; HattrPirate = false; HattrGangsta = false; HattrProper = false; HattrParty = false;
@@ -216,7 +216,7 @@ namespace _10SoS
         public void RemoveHat(Boolean andcigar, Boolean andcape)
         {
             hat = -1;
-            ClearHattributres(andcape);
+            ClearHattributes(andcape);
             if (andcape) hascape = false;
             if (andcigar) hascigar = false;
         }
@@ -247,12 +247,12 @@ namespace _10SoS
                 hat = -1;
                 game.SetHatFound(-1);
                 game.achievements.TallyHats();
-                ClearHattributres(false);
+                ClearHattributes(false);
             }
             else
             {
                 hat = newhat;
-                ClearHattributres(false);
+                ClearHattributes(false);
 
                 if (hat == 0) HattrBalls = true;
                 else if (hat == 1 || hat == 2) HattrSpeed = true;
@@ -473,7 +473,7 @@ namespace _10SoS
         // resets stats after an (actual) game over
         public void ResetStats()
         {
-            ClearHattributres(true);
+            ClearHattributes(true);
             reverse = false; speed = 3.5f; dmg = 1f; hp = 1; hat = -1;
             weapontype = 1;
             bowlhp = 0;
@@ -850,10 +850,10 @@ namespace _10SoS
 
         public void Draw(Vector2 newpos)
         {
-            bool badge;
-            if (Mega) badge = true;
-            else if (biggiesmall == 0) badge = false;
-            else badge = (biggiesmall % 10 < 5);
+            bool drawmega;
+            if (Mega) drawmega = true;
+            else if (biggiesmall == 0) drawmega = false;
+            else drawmega = (biggiesmall % 10 < 5);
 
             Color c;
             if (game.bg.Flashing) c = Color.Black;
@@ -867,7 +867,7 @@ namespace _10SoS
                 {
                     // Arms are drawn before the ship so the body covers them.
                     if (Mini) game.DrawSprite(armtex, Game1.RoundVector(newpos + miniarmpos), armrect, false, c, 0.5f);
-                    else if (badge) game.DrawSprite(armtex, Game1.RoundVector(newpos + megaarmpos), armrect, false, c, 2);
+                    else if (drawmega) game.DrawSprite(armtex, Game1.RoundVector(newpos + megaarmpos), armrect, false, c, 2);
                     else game.DrawSprite(armtex, Game1.RoundVector(newpos + armpos), armrect, false, c);
                 }
 
@@ -875,18 +875,18 @@ namespace _10SoS
                 if (hascigar)
                 {
                     if (Mini) DrawCigar(newpos + minicigarpos);
-                    else if (badge) DrawCigar(newpos + megacigarpos);
+                    else if (drawmega) DrawCigar(newpos + megacigarpos);
                     else DrawCigar(newpos + cigarpos);
                 }
 
                 // ship otherwise
                 if (Mini) IMG.Draw(newpos + minipos, c, 0.5f, gHitbox(newpos));
-                else if (badge) IMG.Draw(newpos - megapos, c, 2f, gHitbox(newpos));
+                else if (drawmega) IMG.Draw(newpos - megapos, c, 2f, gHitbox(newpos));
                 else IMG.Draw(newpos, c, 1.0f, gHitbox(newpos));
                 if (hascape)
                 {
                     if (Mini) cape.Draw(newpos + minicapepos, c, 0.5f, gHitbox(newpos));
-                    else if (badge) cape.Draw(newpos + megacapepos, c, 2, gHitbox(newpos));
+                    else if (drawmega) cape.Draw(newpos + megacapepos, c, 2, gHitbox(newpos));
                     else cape.Draw(newpos + capepos, c, 1.0f, gHitbox(newpos));
                     cape.StepAnimation();
                 }
@@ -895,7 +895,7 @@ namespace _10SoS
                     if (Mini)
                         game.DrawSprite(hats[hat], Game1.RoundVector(newpos + minihatpos), hatrect, false, c, 0.5f);
                     else
-                        if (badge) game.DrawSprite(hats[hat], Game1.RoundVector(newpos + megahatpos), hatrect, false, c, 2);
+                        if (drawmega) game.DrawSprite(hats[hat], Game1.RoundVector(newpos + megahatpos), hatrect, false, c, 2);
                         else game.DrawSprite(hats[hat], Game1.RoundVector(newpos + hatpos), hatrect, false, c);
                 }
                 if (bowlhp > 0)
@@ -905,7 +905,7 @@ namespace _10SoS
                     if (Mini)
                         game.DrawSprite(bowltex[3 - bowlhp], Game1.RoundVector(newpos + minibowlpos), bowlrect, false, c, 0.5f);
                     else
-                        if (badge) game.DrawSprite(bowltex[3 - bowlhp], Game1.RoundVector(newpos + megabowlpos), bowlrect, false, c, 2);
+                        if (drawmega) game.DrawSprite(bowltex[3 - bowlhp], Game1.RoundVector(newpos + megabowlpos), bowlrect, false, c, 2);
                         else game.DrawSprite(bowltex[3 - bowlhp], Game1.RoundVector(newpos + bowlpos), bowlrect, false, c);
                 }
                 Rectangle h;

@@ -755,14 +755,14 @@ namespace _10SoS
                     wavemax = 4;
                 else wavemax = 5;
 
-                bool probability;
+                bool threeinarow;
                 do
                 {
                     wavetype = game.rand.Next(wavemax) + 1;
                     // Draws again only when the same type would appear three times in a row.
-                    probability = (wavetype == prevwave1 && wavetype == prevwave2);
+                    threeinarow = (wavetype == prevwave1 && wavetype == prevwave2);
                 }
-                while (probability);
+                while (threeinarow);
 
                 prevwave2 = prevwave1;
                 prevwave1 = wavetype;
@@ -805,7 +805,7 @@ namespace _10SoS
                     }
                     break;
                 case 3:
-                    int otry;
+                    int shotdelay;
                     num = 1 + numlevels + (addlevel - 4) / 5;
                     if (game.Heartless)
                         num++;
@@ -822,13 +822,13 @@ namespace _10SoS
                         else
                         {
                             // Pairs share one random value and sit 96 above and 48 below ypos.
-                            otry = game.rand.Next(0, 45);
-                            ships.Add((Ship)new Enemy3(game, -1, otry));
+                            shotdelay = game.rand.Next(0, 45);
+                            ships.Add((Ship)new Enemy3(game, -1, shotdelay));
                             ships[ships.Count - 1].SetYPosition(ypos - 96);
                             ships[ships.Count - 1].SetDelay(50 * i);
                             ships[ships.Count - 1].SetStage(this);
                             ships[ships.Count - 1].SetLevel(level);
-                            ships.Add((Ship)new Enemy3(game, 1, otry));
+                            ships.Add((Ship)new Enemy3(game, 1, shotdelay));
                             ships[ships.Count - 1].SetYPosition(ypos + 48);
                             ships[ships.Count - 1].SetDelay(50 * i);
                             ships[ships.Count - 1].SetStage(this);
@@ -840,12 +840,12 @@ namespace _10SoS
                     num = 2 + numlevels + (addlevel - 10) / 4;
                     if (game.Heartless)
                         num++;
-                    Vector2 otrsp = new Vector2((float)game.rand.NextDouble() * -1 - 1, (float)game.rand.NextDouble() * 1 + 2);
+                    Vector2 shipvelocity = new Vector2((float)game.rand.NextDouble() * -1 - 1, (float)game.rand.NextDouble() * 1 + 2);
                     if (game.rand.Next(2) == 1)
-                        otrsp.Y *= -1;
+                        shipvelocity.Y *= -1;
                     for (int i = 0; i < num; i++)
                     {
-                        ships.Add((Ship)new Enemy4(game, otrsp));
+                        ships.Add((Ship)new Enemy4(game, shipvelocity));
                         ships[ships.Count - 1].SetYPosition(ypos);
                         ships[ships.Count - 1].SetDelay(45 * i);
                         ships[ships.Count - 1].SetStage(this);

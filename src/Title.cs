@@ -21,7 +21,7 @@ namespace _10SoS
         private Game1 game;
         private int state;            //0 - at menu, 3-6 - at help, 7 - extras, 8 - records
         private int cursorpos;
-        private int tmpoffset;
+        private int scrolloffset;
         private int inputdelay;
         private int difficulty;
         private int browserdelay;
@@ -189,7 +189,7 @@ namespace _10SoS
 
             this.scorestr = (this.game.HighScore == 0L) ? "None" : (this.game.HighScore.ToString());
 
-            this.tmpoffset = 0;
+            this.scrolloffset = 0;
 
             // Only the active menu, which is the main menu at this point, is scanned. Boss Rush
             // needs achievement 14 and the full version; Extras and Records need the full version.
@@ -294,17 +294,17 @@ namespace _10SoS
 
                     // Eases the menu scroll offset back to zero by 2 per frame. A cursor move sets
                     // it to ±20, so the slide takes 10 frames.
-                    if (this.tmpoffset > 0)
+                    if (this.scrolloffset > 0)
                     {
-                        this.tmpoffset -= 2;
-                        if (this.tmpoffset < 0)
-                            this.tmpoffset = 0;
+                        this.scrolloffset -= 2;
+                        if (this.scrolloffset < 0)
+                            this.scrolloffset = 0;
                     }
-                    else if (this.tmpoffset < 0)
+                    else if (this.scrolloffset < 0)
                     {
-                        this.tmpoffset += 2;
-                        if (this.tmpoffset > 0)
-                            this.tmpoffset = 0;
+                        this.scrolloffset += 2;
+                        if (this.scrolloffset > 0)
+                            this.scrolloffset = 0;
                     }
 
                     if (state == 7)
@@ -421,13 +421,13 @@ namespace _10SoS
                         else if (this.game.KeyPress(Game1.BTN.DOWN) && this.state == 0 && this.cursorpos < this.activemenu.Count - 1)
                         {
                             this.cursorpos++;
-                            this.tmpoffset = 20;
+                            this.scrolloffset = 20;
                             game.sfx.Play("menudown");
                         }
                         else if (this.game.KeyPress(Game1.BTN.UP) && this.state == 0 && this.cursorpos > 0)
                         {
                             this.cursorpos--;
-                            this.tmpoffset = -20;
+                            this.scrolloffset = -20;
                             game.sfx.Play("menuup");
                         }
                         else if (this.game.KeyPress(Game1.BTN.RIGHT) && this.state == 0 && activemenu[cursorpos].ID == 1)
@@ -580,12 +580,12 @@ namespace _10SoS
                 if (this.state == 0 || this.state == 7)
                 {
                     // Five rows centred on the cursor, 20 pixels apart, all shifted together by
-                    // tmpoffset while the scroll animation plays.
-                    DrawMenuItem(cursorpos - 2, 170, -40 + this.tmpoffset);
-                    DrawMenuItem(cursorpos - 1, 170, -20 + this.tmpoffset);
-                    DrawMenuItem(cursorpos, 170, 0 + this.tmpoffset);
-                    DrawMenuItem(cursorpos + 1, 170, 20 + this.tmpoffset);
-                    DrawMenuItem(cursorpos + 2, 170, 40 + this.tmpoffset);
+                    // scrolloffset while the scroll animation plays.
+                    DrawMenuItem(cursorpos - 2, 170, -40 + this.scrolloffset);
+                    DrawMenuItem(cursorpos - 1, 170, -20 + this.scrolloffset);
+                    DrawMenuItem(cursorpos, 170, 0 + this.scrolloffset);
+                    DrawMenuItem(cursorpos + 1, 170, 20 + this.scrolloffset);
+                    DrawMenuItem(cursorpos + 2, 170, 40 + this.scrolloffset);
 
                     this.IMG.Draw(new Vector2(20f, 166f));
 

@@ -10,7 +10,7 @@ namespace _10SoS
     /// </summary>
     public class Torpedo : Ship
     {
-        private int targetframe;
+        private int targetpose;
         private int frameticker;
         private int bubbleticker;
 
@@ -91,12 +91,12 @@ namespace _10SoS
                         if(angle.Y > 0)
                         {
                             this.velocity = new Vector2(0, 1);
-                            this.targetframe = 4;
+                            this.targetpose = 4;
                         }
                         else
                         {
                             this.velocity = new Vector2(0, -1);
-                            this.targetframe = 0;
+                            this.targetpose = 0;
                         }
                     }
                     else
@@ -105,15 +105,15 @@ namespace _10SoS
                         // These thresholds on the angle vector pick the pose that is closest to
                         // the travel heading.
                         if (angle.X >= -0.25f && angle.Y < 0)
-                            this.targetframe = 0;
+                            this.targetpose = 0;
                         else if (angle.X >= -0.94f && angle.Y < 0)
-                            this.targetframe = 1;
+                            this.targetpose = 1;
                         else if (angle.X >= -0.25f && angle.Y > 0)
-                            this.targetframe = 4;
+                            this.targetpose = 4;
                         else if (angle.X >= -0.94f && angle.Y > 0)
-                            this.targetframe = 3;
+                            this.targetpose = 3;
                         else
-                            this.targetframe = 2;
+                            this.targetpose = 2;
                     }
                     this.frameticker = 1;
                     this.state++;
@@ -123,12 +123,12 @@ namespace _10SoS
             {
                 // The torpedo turns one pose every 4 frames, which gives a visible rotation
                 // instead of a snap. The sound plays once, when the turn finishes.
-                if (this.IMG.Pose != this.targetframe)
+                if (this.IMG.Pose != this.targetpose)
                 {
                     frameticker--;
                     if (frameticker <= 0)
                     {
-                        if (IMG.Pose < targetframe)
+                        if (IMG.Pose < targetpose)
                             this.IMG.SetPose(this.IMG.Pose + 1);
                         else
                             this.IMG.SetPose(this.IMG.Pose - 1);

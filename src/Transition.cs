@@ -22,7 +22,7 @@ namespace _10SoS
         int offset = 0;
         int state = 0;
 
-        int HEIGHT = 0;
+        int halfheight = 0;
         int delay = 0;
 
         public Transition(Game1 g)
@@ -30,16 +30,16 @@ namespace _10SoS
             game = g;
             top = game.tm.GetTexture("title\\door-top");
             bottom = game.tm.GetTexture("title\\door-bottom");
-            HEIGHT = Game1.HEIGHT / 2;
+            halfheight = Game1.HEIGHT / 2;
 
             Reset();
         }
 
         public void Reset()
         {
-            // -HEIGHT puts the top door just above the screen; Draw skips both doors at this
+            // -halfheight puts the top door just above the screen; Draw skips both doors at this
             // offset.
-            offset = -HEIGHT;
+            offset = -halfheight;
             delay = 0;
             state = 5;
         }
@@ -84,7 +84,7 @@ namespace _10SoS
             if (state == 1)
             {
                 // Slides 18 pixels a frame and clamps at 0, so the equality test below always ends
-                // the close even when HEIGHT is not a multiple of 18.
+                // the close even when halfheight is not a multiple of 18.
                 offset = Math.Min(offset + 18, 0);
 
                 if (offset == 0)
@@ -109,20 +109,20 @@ namespace _10SoS
             }
             else if (state == 4)
             {
-                // Clamped to -HEIGHT so the check below always reaches idle.
-                offset = Math.Max(offset - 18, -HEIGHT);
+                // Clamped to -halfheight so the check below always reaches idle.
+                offset = Math.Max(offset - 18, -halfheight);
 
-                if (offset == -HEIGHT)
+                if (offset == -halfheight)
                     state = 5;
             }
         }
 
         public void Draw()
         {
-            if (offset > -HEIGHT)
+            if (offset > -halfheight)
             {
                 // The bottom door mirrors the top one: at offset 0 it sits at y 180, and at
-                // -HEIGHT it sits 180 + HEIGHT down.
+                // -halfheight it sits 180 + halfheight down.
                 game.DrawSprite(bottom, new Rectangle(0, 180 - offset, Game1.WIDTH, bottom.Height), false, Color.White);
                 game.DrawSprite(top, new Rectangle(0, offset, Game1.WIDTH, top.Height), false, Color.White);
             }
