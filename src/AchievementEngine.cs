@@ -37,7 +37,7 @@ namespace _10SoS
         {
             game = g;
             deets = new List<string>();
-            titles = new List<string>(); ;
+            titles = new List<string>();
             timer = 0;
             // ResetAll clears only the per-game tallies; which achievements are earned is kept by
             // the game.

@@ -506,7 +506,7 @@ namespace _10SoS {
                         done = true;
                         if(finalsound) game.sfx.Play("serpentexplosion-final");
                         else if(playsound) game.sfx.Play("serpentexplosion"+
-                            +game.rand.Next(8)); //Plays explosion 0-7
+                            game.rand.Next(8)); //Plays explosion 0-7
                     }
                 }
             }

@@ -496,15 +496,15 @@ namespace _10SoS {
                     Bullet blt = new Bullet ( game, 9, false, pos + new Vector2 ( 10, 130 ) );
                     // Each bullet is centred on its spawn point. The three bullets fan out from 12
                     // pixels apart.
-                    blt.Position -= new Vector2 ( (int)(blt.IMG.Width / 2), (int)(blt.IMG.Height / 2) );
+                    blt.Position -= new Vector2 ( blt.IMG.Width / 2, blt.IMG.Height / 2 );
                     blt.Velocity = new Vector2 ( -3, -0.5f );
                     ink.Add ( blt );
                     blt = new Bullet ( game, 9, false, pos + new Vector2 ( 10, 142 ) );
-                    blt.Position -= new Vector2 ( (int)(blt.IMG.Width / 2), (int)(blt.IMG.Height / 2) );
+                    blt.Position -= new Vector2 ( blt.IMG.Width / 2, blt.IMG.Height / 2 );
                     blt.Velocity = new Vector2 ( -3.5f, 0 );
                     ink.Add ( blt );
                     blt = new Bullet ( game, 9, false, pos + new Vector2 ( 10, 154 ) );
-                    blt.Position -= new Vector2 ( (int)(blt.IMG.Width / 2), (int)(blt.IMG.Height / 2) );
+                    blt.Position -= new Vector2 ( blt.IMG.Width / 2, blt.IMG.Height / 2 );
                     blt.Velocity = new Vector2 ( -3, 0.5f );
                     ink.Add ( blt );
                     shotcounter--;
@@ -572,7 +572,7 @@ namespace _10SoS {
                 if (shotdelay > 0) shotdelay--;
                 else {
                     Bullet blt = new Bullet ( game, 9, false, pos + new Vector2 ( 10, 142 ) );
-                    blt.Position -= new Vector2 ( (int)(blt.IMG.Width / 2), (int)(blt.IMG.Height / 2) );
+                    blt.Position -= new Vector2 ( blt.IMG.Width / 2, blt.IMG.Height / 2 );
                     float yoff = ((float)game.rand.NextDouble () * 0.6f) - 0.3f;
                     blt.SetDirection ( new Vector2 ( -1 + Math.Abs ( yoff ), yoff ) );
                     ink.Add ( blt );

@@ -176,10 +176,9 @@ namespace _10SoS {
 			// update shop stuff
 			if( shopoff == 200 && shoptimer > 0 ) {
 				shoptimer--;
-				float nshoptimer = 0;
 				// This rescales 60 ticks to 100 units, so shoptimer=479 gives 798, and the digits
 				// show 7, 9 and 8.
-				nshoptimer = shoptimer * 10 / 6;
+				float nshoptimer = shoptimer * 10 / 6;
 				time1 = game.tm.GetTexture("shop\\num"+shoptimer/60);
 				time2 = game.tm.GetTexture("shop\\num"+(int) (nshoptimer/10 % 10) );
 				time3 = game.tm.GetTexture("shop\\num"+(int) (nshoptimer % 10 ) );

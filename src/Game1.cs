@@ -275,7 +275,7 @@ namespace _10SoS
 					}
 				}
 			}
-			catch (Exception e) { }
+			catch (Exception) { }
 		}
 		private void UpdateSaving(bool onlydemo)
 		{
@@ -389,7 +389,7 @@ namespace _10SoS
 			font4 = Content.Load<SpriteFont>("Tiny");
 			font4.LineSpacing=16;
 			licker=new Lick(this);
-			bool[] h={false,false,false,false}; goals=h;
+			goals=new bool[4];
 			tm = new TextureManager(this);
 			tm.Load();
 

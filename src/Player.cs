@@ -776,12 +776,8 @@ namespace _10SoS
             cigar.StepAnimation();
 
             // Move smoke
-            Smoke z;
             foreach (Smoke s in smoke)
-            {
-                z = s;
-                z.Update();
-            }
+                s.Update();
 
             // Make smoke after movement
             if (prevx != Game1.RoundFloat(cigpos.X) || prevy != Game1.RoundFloat(cigpos.Y))
@@ -829,11 +825,8 @@ namespace _10SoS
             }
 
             // Draw smoke after making
-            foreach (Smoke ww in smoke)
-            {
-                z = ww;
-                z.Draw();
-            }
+            foreach (Smoke s in smoke)
+                s.Draw();
 
             prevx = Game1.RoundFloat(cigpos.X);
             prevy = Game1.RoundFloat(cigpos.Y);

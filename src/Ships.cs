@@ -107,7 +107,7 @@ namespace _10SoS
             float randangle = 12 * (float)game.rand.NextDouble();
             randangle -= 6;
             randangle *= 0.7f + (float)game.rand.NextDouble() * 0.6f;
-            float randx = 6 * (float)Math.Cos((double)Math.Abs(randangle));
+            float randx = 6 * (float)Math.Cos(Math.Abs(randangle));
             randx *= 0.7f + (float)game.rand.NextDouble() * 0.6f;
             if (game.rand.Next(2) == 1)
                 randx *= -1;
@@ -149,7 +149,7 @@ namespace _10SoS
             float randangle = 12 * (float)game.rand.NextDouble();
             randangle -= 6;
             randangle *= 0.7f + (float)game.rand.NextDouble() * 0.6f;
-            float randx = 6 * (float)Math.Cos((double)Math.Abs(randangle));
+            float randx = 6 * (float)Math.Cos(Math.Abs(randangle));
             randx *= 0.7f + (float)game.rand.NextDouble() * 0.6f;
             if (game.rand.Next(2) == 1)
                 randx *= -1;
@@ -726,7 +726,7 @@ namespace _10SoS
 
             if (level <= 24)
                 numlevels = 0;
-            else numlevels = (int)(Math.Sqrt((double)(level - 24)) * 0.8f);
+            else numlevels = (int)(Math.Sqrt(level - 24) * 0.8f);
 
             // While the mask runs, waves due in this time are lost, not queued.
             if (superticker > 0)
@@ -782,7 +782,7 @@ namespace _10SoS
                     else randrate = (float)(game.rand.NextDouble() * 0.15f + 0.15f);
                     for (int i = 0; i < num; i++)
                     {
-                        ships.Add((Ship)new Enemy1(game, forfirst, randrate));
+                        ships.Add(new Enemy1(game, forfirst, randrate));
                         ships[ships.Count - 1].SetYPosition(ypos);
                         ships[ships.Count - 1].SetDelay(15 * i);
                         ships[ships.Count - 1].SetStage(this);
@@ -797,7 +797,7 @@ namespace _10SoS
                         num++;
                     for (int i = 0; i < num; i++)
                     {
-                        ships.Add((Ship)new Enemy2(game));
+                        ships.Add(new Enemy2(game));
                         ships[ships.Count - 1].SetYPosition(ypos);
                         ships[ships.Count - 1].SetDelay(30 * i);
                         ships[ships.Count - 1].SetStage(this);
@@ -813,7 +813,7 @@ namespace _10SoS
                     {
                         if (game.rand.Next(3) == 1)
                         {
-                            ships.Add((Ship)new Enemy3(game, 0, game.rand.Next(0, 45)));
+                            ships.Add(new Enemy3(game, 0, game.rand.Next(0, 45)));
                             ships[ships.Count - 1].SetYPosition(ypos);
                             ships[ships.Count - 1].SetDelay(50 * i);
                             ships[ships.Count - 1].SetStage(this);
@@ -823,12 +823,12 @@ namespace _10SoS
                         {
                             // Pairs share one random value and sit 96 above and 48 below ypos.
                             shotdelay = game.rand.Next(0, 45);
-                            ships.Add((Ship)new Enemy3(game, -1, shotdelay));
+                            ships.Add(new Enemy3(game, -1, shotdelay));
                             ships[ships.Count - 1].SetYPosition(ypos - 96);
                             ships[ships.Count - 1].SetDelay(50 * i);
                             ships[ships.Count - 1].SetStage(this);
                             ships[ships.Count - 1].SetLevel(level);
-                            ships.Add((Ship)new Enemy3(game, 1, shotdelay));
+                            ships.Add(new Enemy3(game, 1, shotdelay));
                             ships[ships.Count - 1].SetYPosition(ypos + 48);
                             ships[ships.Count - 1].SetDelay(50 * i);
                             ships[ships.Count - 1].SetStage(this);
@@ -845,7 +845,7 @@ namespace _10SoS
                         shipvelocity.Y *= -1;
                     for (int i = 0; i < num; i++)
                     {
-                        ships.Add((Ship)new Enemy4(game, shipvelocity));
+                        ships.Add(new Enemy4(game, shipvelocity));
                         ships[ships.Count - 1].SetYPosition(ypos);
                         ships[ships.Count - 1].SetDelay(45 * i);
                         ships[ships.Count - 1].SetStage(this);
@@ -858,7 +858,7 @@ namespace _10SoS
                         num++;
                     for (int i = 0; i < num; i++)
                     {
-                        ships.Add((Ship)new Enemy5(game, game.rand.Next(20, 45)));
+                        ships.Add(new Enemy5(game, game.rand.Next(20, 45)));
                         ships[ships.Count - 1].SetYPosition(ypos);
                         ships[ships.Count - 1].SetDelay(45 * i);
                         ships[ships.Count - 1].SetStage(this);
@@ -997,7 +997,7 @@ namespace _10SoS
             for (i = ships.Count - 1; i >= 0; i--)
             {
                 ships[i].Update();
-                ships[i].Collision((Ship)pc);
+                ships[i].Collision(pc);
                 if (ships[i].IsDone())
                     ships.RemoveAt(i);
             }

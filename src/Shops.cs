@@ -10,8 +10,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
-using Game1BTN = _10SoS.Game1.BTN;
-
 namespace _10SoS
 {
     /// <summary>
@@ -268,12 +266,9 @@ namespace _10SoS
                 b = game.rand.Next(ITEMS);
             while (b == a);
             int c;
-            bool dupe;
             do
-            {
                 c = game.rand.Next(ITEMS);
-                dupe = c == a || c == b;
-            } while (dupe);
+            while (c == a || c == b);
 
             item1 = game.tm.GetTexture("shop\\item" + a);
             item2 = game.tm.GetTexture("shop\\item" + b);
@@ -550,17 +545,17 @@ namespace _10SoS
                     else
                         game.waveupgrade = descwave[sloteffect[cursorpos]];
                 }
-                else if (!ShopMoving() && game.KeyPress(Game1BTN.RIGHT) && cursorpos < 2)
+                else if (!ShopMoving() && game.KeyPress(Game1.BTN.RIGHT) && cursorpos < 2)
                 {
                     cursorpos++;
                     ResetItemMovement();
                 }
-                else if (!ShopMoving() && game.KeyPress(Game1BTN.LEFT) && cursorpos > 0)
+                else if (!ShopMoving() && game.KeyPress(Game1.BTN.LEFT) && cursorpos > 0)
                 {
                     cursorpos--;
                     ResetItemMovement();
                 }
-                else if (!ShopMoving() && game.KeyPress(Game1BTN.SHOOT)) //skip waiting period, only when in shop
+                else if (!ShopMoving() && game.KeyPress(Game1.BTN.SHOOT)) //skip waiting period, only when in shop
                 {
                     float delta = (CLOSINGTIME - tick) * 0.001f;
                     if (delta >= 2.7f && delta < 2.8f)

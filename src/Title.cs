@@ -701,9 +701,7 @@ namespace _10SoS
 
         public void Initialize()
         {
-            if (!this.nosound)
-            { }
-            else
+            if (this.nosound)
             {
                 try
                 {
@@ -712,10 +710,9 @@ namespace _10SoS
                     this.sBank = new SoundBank(this.audioEngine, "Content\\audio\\Sound.xsb");
                     this.nosound = false;
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    if (e != null)
-                        this.nosound = true;
+                    this.nosound = true;
                 }
             }
         }
