@@ -125,10 +125,10 @@ namespace _10SoS {
           } else if(!game.pc.HattrShades) game.sfx.Play("thunderstrike" + game.rand.Next(2));
         }
       }
-      // The horizontal layers are drawn twice, one WIDTH apart, and step wraps at 640 and step2 at
-      // 360. This relies on those values matching WIDTH and HEIGHT so the wrap is seamless.
-      if(step > 640) step -= 640;
-      if(step2 > 360) step2 -= 360;
+      // The horizontal layers are drawn twice, one WIDTH apart, and step wraps at WIDTH and step2
+      // at HEIGHT so the wrap is seamless.
+      if(step > Game1.WIDTH) step -= Game1.WIDTH;
+      if(step2 > Game1.HEIGHT) step2 -= Game1.HEIGHT;
     }
 
     public void DrawNight() {

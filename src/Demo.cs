@@ -399,8 +399,8 @@ namespace _10SoS {
 		public override void Draw() {
 			if( shopoff > 0 ) {
 	    	// draw tops and bottom
-			  game.DrawSprite( shopbot, new Rectangle( 0, 380-shopoff, 640,180 ), false, Color.White );
-			  game.DrawSprite( shoptop, new Rectangle( 0, shopoff-200,640,208 ), false, Color.White );
+			  game.DrawSprite( shopbot, new Rectangle( 0, 380-shopoff, Game1.WIDTH,180 ), false, Color.White );
+			  game.DrawSprite( shoptop, new Rectangle( 0, shopoff-200,Game1.WIDTH,208 ), false, Color.White );
 			  // at correct time, put other contents
 			  if( shopoff == 200 ) {
 				  // draw shop

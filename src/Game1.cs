@@ -228,7 +228,7 @@ namespace _10SoS
 				if (profile.Achievements==null) profile.Achievements=new bool[CHEEVES];
 				else if (profile.Achievements.Length<CHEEVES) Array.Resize(ref profile.Achievements, CHEEVES);
 				// Boss rush records under 10 seconds are discarded, and -1 marks that no record
-				// exists. Line 796 treats a negative value as unset.
+				// exists. Update treats a negative value as unset when a boss rush ends.
 				if (profile.RecordMS<10000) profile.RecordMS=-1;
 				savingState=SavingState.NotSaving;
 				SetScale(profile.Scale);
@@ -967,8 +967,8 @@ sfx.Update();
 		public void DrawOverlays()
 		{
 			if (pc.Night) bg.DrawNight();
-			if (pc.HattrEyepatch) DrawSprite(tm.GetTexture("effects\\eyepatch"), new Rectangle(WIDTH-348,0,348,360), false, Color.White);
-			else if (pc.HattrShades) DrawSprite(tm.GetTexture("effects\\sunglasses"), new Rectangle(0,HEIGHT-300+pc.ShadesOffset, 640, 250), false, Color.White);
+			if (pc.HattrEyepatch) DrawSprite(tm.GetTexture("effects\\eyepatch"), new Rectangle(WIDTH-348,0,348,HEIGHT), false, Color.White);
+			else if (pc.HattrShades) DrawSprite(tm.GetTexture("effects\\sunglasses"), new Rectangle(0,HEIGHT-300+pc.ShadesOffset, WIDTH, 250), false, Color.White);
 		}
 		public void DrawBG()
 		{ if (mode==2&&!shop.ShopMoving()) return;

@@ -113,7 +113,7 @@ namespace _10SoS
 			this.AddTexture("shop\\num9");  this.AddTexture("shop\\shop-bottom"); this.AddTexture("shop\\shop-top");
 
 			//Title Graphics
-			for (int l = 0; l < 20; l++) this.AddTexture("title\\a" + l);
+			for (int l = 0; l < AchievementEngine.COUNT; l++) this.AddTexture("title\\a" + l);
 			this.AddTexture("title\\al"); this.AddTexture("title\\arrow-left"); this.AddTexture("title\\arrow-right");
 		    this.AddTexture("title\\awardpopup"); this.AddTexture("title\\awardtitle"); this.AddTexture("title\\balloon");
 			this.AddTexture("title\\balloon-locked"); this.AddTexture("title\\brclear"); this.AddTexture("title\\break-flicker");
