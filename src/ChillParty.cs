@@ -41,9 +41,9 @@ namespace _10SoS
                 wavetime = -1500;
             }
 
-            long temptime = milliseconds - timestarted;
+            long elapsed = milliseconds - timestarted;
 
-            if (temptime - wavetime >= wavefreq)
+            if (elapsed - wavetime >= wavefreq)
             {
                 // The second argument is 85, 125, 165, 205 or 245, picked at random.
                 GenerateWave(RID, 45 + 40 * game.rand.Next(1, 6));

@@ -1011,7 +1011,7 @@ sfx.Update();
 
 
 			DrawBG();
-			foreach (ImageEffect iffect in images) iffect.Draw();
+			foreach (ImageEffect img in images) img.Draw();
 			if (resolution!=null) { resolution.Draw(); }
 			else if (remap!=null) { remap.Draw(); }
 			else if (demo!=null) demo.Draw();

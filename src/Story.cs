@@ -71,7 +71,7 @@ namespace _10SoS {
 			}
 			// fish alpha
 			if( fishalpha < fishlimit )
-				fishalpha = Math.Min( fishlimit, fishalpha += fishrate );
+				fishalpha = Math.Min( fishlimit, fishalpha + fishrate );
 			cigareffects.Update();
 			// special 0-1 state
 			if( state == -1 ) {
