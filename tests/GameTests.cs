@@ -103,6 +103,8 @@ namespace Tests
 		{
 			using (Play p = Play.NewGame(false))
 			{
+				// Enough lives that the idle first wave and the bought upgrade can't end the game.
+				p.Game.pc.Lives = 9;
 				string opened = p.FakeBrowser();
 				p.Until(() => p.Mode == 2);
 				Play.Set(p.Game, "round", 7);
