@@ -892,7 +892,6 @@ namespace _10SoS
 
             if (this.PlayingIntro && IsSongDone())
             {
-                PlayingIntro = false;
                 PlaySong(introsong);
             }
             
